@@ -195,10 +195,13 @@ internal class SetupForm : Form {
             psi.CreateNoWindow = true;
             psi.WindowStyle = ProcessWindowStyle.Hidden;
 
-            Process p = Process.Start(psi);
-            p.WaitForExit();
+            int exitCode;
+            using (Process p = Process.Start(psi)) {
+                p.WaitForExit();
+                exitCode = p.ExitCode;
+            }
 
-            if (p.ExitCode == 0) {
+            if (exitCode == 0) {
                 lblStatus.ForeColor = Color.FromArgb(142, 214, 41);
                 lblStatus.Text = "Fertig installiert.";
                 MessageBox.Show("Phoenix App Launcher wurde installiert:\n" + dest,
@@ -207,7 +210,7 @@ internal class SetupForm : Form {
             } else {
                 // A nonzero exit code is thrown so it gets the same status text, message box and
                 // retry path as the other failures.
-                throw new Exception("Der Installationsschritt meldete einen Fehler (Code " + p.ExitCode + ").");
+                throw new Exception("Der Installationsschritt meldete einen Fehler (Code " + exitCode + ").");
             }
         }
         catch (Exception ex) {

@@ -123,7 +123,7 @@ internal class SetupForm : Form {
         btnCancel.FlatAppearance.BorderColor = Color.FromArgb(60, 80, 105);
         btnCancel.Click += delegate { Close(); };
 
-        btnInstall.Click += new EventHandler(DoInstall);
+        btnInstall.Click += DoInstall;
 
         Controls.AddRange(new Control[] {
             head, sub, lblPath, txtPath, btnBrowse, chkStart, chkDesktop, chkLaunch,
